@@ -404,7 +404,11 @@ namespace Welririx.UI.Web
                 return "no open view";
             }
             View l_objTop = Views[Views.Count - 1];
-            StringBuilder l_objText = new StringBuilder(l_objTop.Title + " (" + (l_objTop.Url ?? "message box") + ")" + (l_objTop.FocusID == null ? "" : " focus: " + l_objTop.FocusID) + "\n");
+            StringBuilder l_objText = new StringBuilder(l_objTop.Title + " (" + (l_objTop.Url ?? "message box") + ")" + (string.IsNullOrEmpty(l_objTop.FocusID) ? "" : " focus: " + l_objTop.FocusID) + "\n");
+            if (l_objTop.IsMessageBox)
+            {
+                l_objText.Append("  " + ((ITextControl)l_objTop.Root).Text + "\n");
+            }
             Describe(l_objTop.Root, "  ", l_objText);
             return l_objText.ToString();
         }
