@@ -495,17 +495,17 @@ namespace Welririx.MeterManagement.Water
 
                                                                 l_enmResult = l_enmResult + l_objMeterReading.AddOrUpdateUsage();
                                                                 // A high reading gets an exception row linked to the
-                                                                // saved reading key and this history. Only the
-                                                                // primary register's exception text is stored, even
-                                                                // if only the high register was flagged. This branch
-                                                                // runs even when AddOrUpdateUsage failed.
+                                                                // saved reading key and this history, with the text of
+                                                                // the primary register, or of the high register when
+                                                                // only that was flagged. This branch runs even when
+                                                                // AddOrUpdateUsage failed.
                                                                 if (l_bIsHighMeter || l_bIsHighReadingMeter)
                                                                 {
                                                                     Welririx.MeterManagement.Water.IUsageEstimateException l_objUsageEstimateException = this.NewComponent(m_USAGEESTIMATEEXCEPTIONMoniker, this.CurrentUser) as Welririx.MeterManagement.Water.IUsageEstimateException;
                                                                     if (l_objUsageEstimateException != null)
                                                                     {
                                                                         l_objUsageEstimateException.EstimatedReading.ReadingKey = l_objMeterReading.ReadingKey;
-                                                                        l_objUsageEstimateException.ExceptionDescription = l_sException;
+                                                                        l_objUsageEstimateException.ExceptionDescription = l_bIsHighMeter ? l_sException : l_sHighException;
                                                                         l_objUsageEstimateException.UsageEstimateHistory.UsageEstimateHistoryKey = p_objUsageEstimateHistory.UsageEstimateHistoryKey;
 
                                                                         //Add UsageEstimateException to DB

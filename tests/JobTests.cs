@@ -80,6 +80,19 @@ namespace Welririx.Tests
         }
 
         [Fact]
+        public void HighRegisterAloneFlagsTheReadingWithItsOwnText()
+        {
+            foreach (DataRow l_objRow in Database.Rows("MeterReading").Where(r => (int)r["AssetKey"] == 11))
+            {
+                l_objRow["HighUsage"] = 200.0;
+            }
+            Estimate("2");
+            DataRow l_objDual = Reading(11);
+            Assert.False((bool)l_objDual["IsReadyToBill"]);
+            Assert.Contains("usage 200", Database.Rows("UsageEstimateException").Single(r => (int)r["ReadingKey"] == (int)l_objDual["ReadingKey"])["ExceptionDescription"].ToString());
+        }
+
+        [Fact]
         public void PastDateIsRejectedAndNothingSaved()
         {
             int l_iRuns = Database.Rows("UsageEstimateHistory").Count();
