@@ -137,13 +137,11 @@ namespace Welririx.Core.Data
     public class IDOperativeByCommonID
     {
         public string CommonID { get; private set; }
-        public ComparisonOperator Operator { get; private set; }
         public object Value { get; private set; }
 
         public IDOperativeByCommonID(string p_sProductFamily, string p_sCommonID, ComparisonOperator p_enmOperator, object p_objValue)
         {
             CommonID = p_sCommonID;
-            Operator = p_enmOperator;
             Value = p_objValue;
         }
 

@@ -107,7 +107,7 @@ namespace Welririx.UI.Web
                 return Result.Error(p_objApplet.GetType().Name + " has no open view.");
             }
             Views.Remove(l_objView);
-            Out.WriteLine("closed: " + l_objView.Title);
+            Out.WriteLine("closed: " + l_objView.Title + (l_objView.IsMessageBox ? "" : " (" + l_objView.Url + ")"));
             if (TopView(p_objApplet) != null)
             {
                 return Result.Success;
