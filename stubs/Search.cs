@@ -60,7 +60,7 @@ namespace Welririx.Search
 
         private Grid ResultsGrid
         {
-            get { return Host.ViewsOf(this).SelectMany(v => WebHost.All(v.Root)).OfType<Grid>().FirstOrDefault(g => g.Table != null); }
+            get { return Host.ControlsOf(this).OfType<Grid>().FirstOrDefault(g => g.Table != null); }
         }
 
         /// <summary>Searches with the non-blank criteria boxes.</summary>
@@ -80,7 +80,7 @@ namespace Welririx.Search
             List<IDOperativeByCommonID> l_objOperatives = new List<IDOperativeByCommonID>(p_objOperatives);
             if (!p_bGivenOnly)
             {
-                l_objOperatives.AddRange(Host.ViewsOf(this).SelectMany(v => WebHost.All(v.Root)).OfType<EditBox>().Where(b => b.CommonID != null && b.Text.Length > 0)
+                l_objOperatives.AddRange(Host.ControlsOf(this).OfType<EditBox>().Where(b => b.CommonID != null && b.Text.Length > 0)
                     .Select(b => new IDOperativeByCommonID(m_PRODUCTFAMILY, b.CommonID, ComparisonOperator.Equal, WebHost.ConvertTo(b.Text, WebHost.TypeOf(b.DataType)))));
             }
             DataTable l_dtResults = new DataTable();

@@ -110,7 +110,7 @@ namespace Welririx.UI.Web
         /// <summary>The control with this ID in this applet's views, topmost first.</summary>
         public Control FindControl(string p_sID)
         {
-            return Host.ViewsOf(this).Select(v => WebHost.Find(v.Root, p_sID)).FirstOrDefault(c => c != null);
+            return Host.ControlsOf(this).FirstOrDefault(c => c.ID == p_sID);
         }
 
         protected object GetControlValueContaining(string p_sID)

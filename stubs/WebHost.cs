@@ -93,6 +93,12 @@ namespace Welririx.UI.Web
             return Views.Where(v => v.Owner == p_objApplet).Reverse();
         }
 
+        /// <summary>Every control in the applet's views, topmost view first.</summary>
+        public IEnumerable<Control> ControlsOf(VisualApplet p_objApplet)
+        {
+            return ViewsOf(p_objApplet).SelectMany(v => All(v.Root));
+        }
+
         public View TopView(VisualApplet p_objApplet)
         {
             return ViewsOf(p_objApplet).FirstOrDefault();
@@ -270,7 +276,7 @@ namespace Welririx.UI.Web
         /// <summary>Writes the applet's bound edit boxes back into its components.</summary>
         private void WriteBack(VisualApplet p_objApplet)
         {
-            foreach (EditBox l_objBox in ViewsOf(p_objApplet).SelectMany(v => All(v.Root)).OfType<EditBox>().Where(c => c.DataField != null))
+            foreach (EditBox l_objBox in ControlsOf(p_objApplet).OfType<EditBox>().Where(c => c.DataField != null))
             {
                 PropertyInfo l_objProperty;
                 object l_objOwner = Owner(p_objApplet, l_objBox.DataField, out l_objProperty);
@@ -285,7 +291,7 @@ namespace Welririx.UI.Web
         private bool Validate(VisualApplet p_objApplet)
         {
             bool l_bValid = true;
-            foreach (EditBox l_objBox in ViewsOf(p_objApplet).SelectMany(v => All(v.Root)).OfType<EditBox>().Where(c => c.DataType != null))
+            foreach (EditBox l_objBox in ControlsOf(p_objApplet).OfType<EditBox>().Where(c => c.DataType != null))
             {
                 l_objBox.Attributes.Remove("ValidationMsg");
                 Type l_objType = TypeOf(l_objBox.DataType);
