@@ -423,9 +423,8 @@ namespace Welririx.MeterManagement.Water
                                         foreach (ILocationHistory l_objLocationHistory in l_objLocationHistories)
                                         {
                                             // The same IMeterReading instance is reused for every
-                                            // meter. It is reset only after a whole address is
-                                            // done, so fields left over from a previous meter can
-                                            // carry into the next one.
+                                            // meter and is reset after each one, so no field of a
+                                            // previous meter carries into the next.
                                             l_objMeterReading.WaterMeter.AssetKey = l_objLocationHistory.Asset.AssetKey;
 
                                             Boolean l_bIsHighReadingMeter = false;
@@ -494,12 +493,11 @@ namespace Welririx.MeterManagement.Water
                                                                 }
 
                                                                 l_enmResult = l_enmResult + l_objMeterReading.AddOrUpdateUsage();
-                                                                // A high reading gets an exception row linked to the
-                                                                // saved reading key and this history, with the text of
-                                                                // the primary register, or of the high register when
-                                                                // only that was flagged. This branch runs even when
-                                                                // AddOrUpdateUsage failed.
-                                                                if (l_bIsHighMeter || l_bIsHighReadingMeter)
+                                                                // A high reading that was saved gets an exception row
+                                                                // linked to the saved reading key and this history, with
+                                                                // the text of the primary register, or of the high
+                                                                // register when only that was flagged.
+                                                                if (l_enmResult.IsSuccess && (l_bIsHighMeter || l_bIsHighReadingMeter))
                                                                 {
                                                                     Welririx.MeterManagement.Water.IUsageEstimateException l_objUsageEstimateException = this.NewComponent(m_USAGEESTIMATEEXCEPTIONMoniker, this.CurrentUser) as Welririx.MeterManagement.Water.IUsageEstimateException;
                                                                     if (l_objUsageEstimateException != null)
@@ -537,13 +535,12 @@ namespace Welririx.MeterManagement.Water
                                             {
                                                 l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.FAILEDLoad, ResultSeverity.Error, "Meter Reading component load failed in EstimateRoute().");
                                             }
+
+                                            // A failure of this meter stays in the result, so the
+                                            // route reports it and no later meter is estimated.
+                                            l_enmResult = l_enmResult + l_objMeterReading.Clear();
                                         }
                                     }
-
-                                    // This assignment replaces the accumulated result with the
-                                    // result of Clear, so a failure earlier in this address does
-                                    // not stop the loop over the remaining addresses.
-                                    l_enmResult = l_objMeterReading.Clear();
                                 }
                             }
                             else

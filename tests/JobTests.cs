@@ -80,6 +80,31 @@ namespace Welririx.Tests
         }
 
         [Fact]
+        public void ASingleRegisterMeterBesideADualOneKeepsNoHighRegister()
+        {
+            Database.Data.Tables["WaterMeter"].Rows.Add(15, "SingleRegister");
+            Database.Data.Tables["LocationHistory"].Rows.Add(15, 2, 2, new DateTime(2020, 1, 1));
+            Database.Data.Tables["MeterReading"].Rows.Add(30, 15, 2, 2, new DateTime(2026, 11, 1), 40.0, 20.0, 20.0, 0.0, 0.0, 0.0, false, false, true);
+            Estimate("2");
+            Assert.Equal(new object[] { 60.0, 0.0, 0.0 }, new[] { "Reading", "HighReading", "HighUsage" }.Select(c => Reading(15)[c]));
+        }
+
+        [Fact]
+        public void AMeterWithNoEarlierReadingFailsTheRun()
+        {
+            foreach (DataRow l_objRow in Database.Rows("MeterReading").Where(r => (int)r["AssetKey"] == 10).ToList())
+            {
+                l_objRow.Delete();
+            }
+            Ok(m_objHost.Open(m_ESTIMATE, new object[] { "C1", "0" }));
+            Ok(m_objHost.Set("ebEstimationDate", m_sDate));
+            Result l_objResult = m_objHost.Click("btnEstimate");
+            Assert.Contains(l_objResult.Messages, m => m.Contains("No reading of asset 10"));
+            Assert.DoesNotContain("Confirmation", m_objOut.ToString());
+            Assert.Null(Reading(11));
+        }
+
+        [Fact]
         public void HighRegisterAloneFlagsTheReadingWithItsOwnText()
         {
             foreach (DataRow l_objRow in Database.Rows("MeterReading").Where(r => (int)r["AssetKey"] == 11))
