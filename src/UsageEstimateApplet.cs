@@ -153,12 +153,12 @@ namespace Welririx.MeterManagement.Water
                 }
                 else
                 {
-                    l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.FAILEDLoad, ResultSeverity.Error, "UsageEstimationSetupCollection component is null in InitialLoad().");
+                    l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.FAILEDLoad, ResultSeverity.Error, "UsageEstimationSetupCollection component is null in InitialLoad().");
                 }
             }
             else
             {
-                l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.NULLComponent, ResultSeverity.Error, "UsageEstimationSetupCollection component is null in InitialLoad().");
+                l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.NULLComponent, ResultSeverity.Error, "UsageEstimationSetupCollection component is null in InitialLoad().");
             }
             
             return l_enmResult;
@@ -252,25 +252,25 @@ namespace Welririx.MeterManagement.Water
                                                 l_enmResult = l_enmResult + EstimateRoute(l_objRoute.RouteKey, l_objUsageEstSetup, l_objUsageEstHistory);
                                                 if (!l_enmResult.IsSuccess)
                                                 {
-                                                    l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.ESTIMATIONException, ResultSeverity.Error, "Error occurred while Estimation in OnClickEstimate().");
+                                                    l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.ESTIMATIONException, ResultSeverity.Error, "Error occurred while Estimation in OnClickEstimate().");
                                                     break;
                                                 }
                                             }
                                         }
                                         else
                                         {
-                                            l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.NULLComponent, ResultSeverity.Error, "UsageEstimationSetup component is null in OnClickEstimate().");
+                                            l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.NULLComponent, ResultSeverity.Error, "UsageEstimationSetup component is null in OnClickEstimate().");
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.FAILEDLoad, ResultSeverity.Error, " Failed to load RouteCollection component in OnClickEstimate().");
+                                    l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.FAILEDLoad, ResultSeverity.Error, " Failed to load RouteCollection component in OnClickEstimate().");
                                 }
                             }
                             else
                             {
-                                l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.NULLComponent, ResultSeverity.Error, "RouteCollection component is null in OnClickEstimate().");
+                                l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.NULLComponent, ResultSeverity.Error, "RouteCollection component is null in OnClickEstimate().");
                             }
                         }
                         else
@@ -283,7 +283,7 @@ namespace Welririx.MeterManagement.Water
                             }
                             else
                             {
-                                l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.NULLComponent, ResultSeverity.Error, "UsageEstimateHistory component is null in OnClickEstimate().");
+                                l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.NULLComponent, ResultSeverity.Error, "UsageEstimateHistory component is null in OnClickEstimate().");
                             }
                         }
                     }
@@ -303,7 +303,7 @@ namespace Welririx.MeterManagement.Water
             }
             else
             {
-                l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.NULLComponent, ResultSeverity.Error, "UsageEstimationSetupCollection component is null in OnClickEstimate().");
+                l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.NULLComponent, ResultSeverity.Error, "UsageEstimationSetupCollection component is null in OnClickEstimate().");
             }
             return l_enmResult;
         }
@@ -369,12 +369,12 @@ namespace Welririx.MeterManagement.Water
                 }
                 if (!l_enmResult.IsSuccess)
                 {
-                    l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.FAILEDGeneric, ResultSeverity.Error, "Display Message failed in DisplayMessage().");
+                    l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.FAILEDGeneric, ResultSeverity.Error, "Display Message failed in DisplayMessage().");
                 }
             }
             else
             {
-                l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.FAILEDGeneric, ResultSeverity.Error, "Unable to read resource file in DisplayMessage().");
+                l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.FAILEDGeneric, ResultSeverity.Error, "Unable to read resource file in DisplayMessage().");
             }
             return l_enmResult;
         }
@@ -468,14 +468,14 @@ namespace Welririx.MeterManagement.Water
                                                             if (l_enmResult.IsSuccess)
                                                             {
                                                                 l_objMeterReading.Reading = l_objPreviousMeterReading.Reading + l_dReading;
-                                                                l_objMeterReading.Usage = (Double)l_dReading;
-                                                                l_objMeterReading.BillableUsage = (Double)l_dReading;
+                                                                l_objMeterReading.Usage = l_dReading;
+                                                                l_objMeterReading.BillableUsage = l_dReading;
 
                                                                 if (l_objMeterReading.WaterMeter.UnitType.Configuration.Equals(MeterRegisterConfig.DualRegister))
                                                                 {
                                                                     l_objMeterReading.HighReading = l_objPreviousMeterReading.HighReading + l_dHighReading;
-                                                                    l_objMeterReading.HighUsage = (Double)l_dHighReading;
-                                                                    l_objMeterReading.HighBillableUsage = (Double)l_dHighReading;
+                                                                    l_objMeterReading.HighUsage = l_dHighReading;
+                                                                    l_objMeterReading.HighBillableUsage = l_dHighReading;
                                                                 }
                                                                 l_objMeterReading.IsEstimate = true;
                                                                 l_objMeterReading.IsCycle = true;
@@ -511,7 +511,7 @@ namespace Welririx.MeterManagement.Water
                                                                     }
                                                                     else
                                                                     {
-                                                                        l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.NULLComponent, ResultSeverity.Error, "UsageEstimateException component is null in EstimateRoute().");
+                                                                        l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.NULLComponent, ResultSeverity.Error, "UsageEstimateException component is null in EstimateRoute().");
                                                                     }
                                                                 }
                                                                 else if (l_enmResult.IsSuccess)
@@ -527,13 +527,13 @@ namespace Welririx.MeterManagement.Water
                                                     }
                                                     else
                                                     {
-                                                        l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.NULLComponent, ResultSeverity.Error, "Meter Reading component is null in EstimateRoute().");
+                                                        l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.NULLComponent, ResultSeverity.Error, "Meter Reading component is null in EstimateRoute().");
                                                     }
                                                 }
                                             }
                                             else
                                             {
-                                                l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.FAILEDLoad, ResultSeverity.Error, "Meter Reading component load failed in EstimateRoute().");
+                                                l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.FAILEDLoad, ResultSeverity.Error, "Meter Reading component load failed in EstimateRoute().");
                                             }
 
                                             // A failure of this meter stays in the result, so the
@@ -545,23 +545,23 @@ namespace Welririx.MeterManagement.Water
                             }
                             else
                             {
-                                l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.NULLComponent, ResultSeverity.Error, "Location History Collection component is null in EstimateRoute().");
+                                l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.NULLComponent, ResultSeverity.Error, "Location History Collection component is null in EstimateRoute().");
                             }
                         }
                         else
                         {
-                            l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.FAILEDLoad, ResultSeverity.Error, "Meter Reading component is null in EstimateRoute().");
+                            l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.FAILEDLoad, ResultSeverity.Error, "Meter Reading component is null in EstimateRoute().");
                         }
                     }
                 }
                 else
                 {
-                    l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.FAILEDLoad, ResultSeverity.Error, "Route component load failed in EstimateRoute().");
+                    l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.FAILEDLoad, ResultSeverity.Error, "Route component load failed in EstimateRoute().");
                 }
             }
             else
             {
-                l_enmResult = l_enmResult + new Welririx.Core.Result(this, (long)AppletResultCodes.NULLComponent, ResultSeverity.Error, "Route component is null in EstimateRoute().");
+                l_enmResult = l_enmResult + new Welririx.Core.Result(this, AppletResultCodes.NULLComponent, ResultSeverity.Error, "Route component is null in EstimateRoute().");
             }
 
             return l_enmResult;

@@ -175,7 +175,7 @@ namespace Welririx.MeterManagement.Water
 					}
 					else
 					{
-						res += new Result(this, (long) AppletResultCodes.INVALIDUsageEstimateHistoryKey, ResultSeverity.Error, "Not a valid UsageEstimateHistoryKey in InitView().") ;
+						res += new Result(this, AppletResultCodes.INVALIDUsageEstimateHistoryKey, ResultSeverity.Error, "Not a valid UsageEstimateHistoryKey in InitView().") ;
 					}			
 				}
 				else

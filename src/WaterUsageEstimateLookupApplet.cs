@@ -191,7 +191,7 @@ namespace Welririx.MeterManagement.Water
 						btnToolbarButton.Visible = false;
 					}
 
-				    if ( Converter.CastToString(btnToolbarButton.ID).EndsWith( "SearchSearchButton" ) )
+				    if ( btnToolbarButton.ID.EndsWith( "SearchSearchButton" ) )
 				    {
 					    btnToolbarButton.ValidatesPageControls = true;
 				    }
@@ -200,7 +200,7 @@ namespace Welririx.MeterManagement.Water
 			else
 			{
 				// Reuses the info viewer's NOTFOUNDControl code.
-				res += new Result(this, (long) WaterUsageEstimateInfoviewerApplet.AppletResultCodes.NOTFOUNDControl, ResultSeverity.Error, "Navigation Bar not found in SetNavBarButtonsOnLoad().");
+				res += new Result(this, WaterUsageEstimateInfoviewerApplet.AppletResultCodes.NOTFOUNDControl, ResultSeverity.Error, "Navigation Bar not found in SetNavBarButtonsOnLoad().");
 			}
 
 			return res;
