@@ -113,7 +113,7 @@ namespace Welririx.MeterManagement.Water
 			}
 			else
 			{
-				res += new Result(this, 0, ResultSeverity.Error, "Unable to find control in OnClickEstimationHistoryPopup().");
+				res += new Result(this, ResultCodesApplet.CONTROLNotFound, ResultSeverity.Error, "Unable to find control in OnClickEstimationHistoryPopup().");
 			}
 
 			return res;
