@@ -8,7 +8,6 @@ using Welririx.UI.Web.Controls;
 using Welririx.UI.Web;
 using Welririx.AssetManagement;
 using Welririx.AssetManagement.Water;
-using Welririx.MeterManagement.Water;
 
 namespace Welririx.MeterManagement.Water
 {
@@ -309,7 +308,7 @@ namespace Welririx.MeterManagement.Water
         }
         #endregion
 
-        #region OnClose Confirmatiom
+        #region OnClose Confirmation
         public Welririx.Core.Result OnCloseConfirmation(params object[] p_UsageEstimateHistory)
         {
             Welririx.Core.Result l_enmResult = Welririx.Core.Result.Success;
@@ -581,6 +580,6 @@ namespace Welririx.MeterManagement.Water
             public const long ESTIMATIONException = 2;
             public const long FAILEDGeneric = 3;
         }
-    }
         #endregion
+    }
 }

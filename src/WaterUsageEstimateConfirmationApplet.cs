@@ -112,7 +112,7 @@ namespace Welririx.MeterManagement.Water
 		}
 
 
-		#region Public method for the Aplet call
+		#region Public method for the Applet call
 
 		/// <summary>
 		/// The key must be saved before the modal opens, because InitialLoad and the details link
@@ -140,6 +140,6 @@ namespace Welririx.MeterManagement.Water
 
 			return res ;
 		}
-		#endregion Public method for the Aplet call
+		#endregion Public method for the Applet call
 	}
 }

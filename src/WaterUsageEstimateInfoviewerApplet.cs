@@ -142,7 +142,7 @@ namespace Welririx.MeterManagement.Water
 
 		#endregion
 
-		#region Public method for Aplet call.
+		#region Public method for Applet call.
 
 		/// <summary>
 		/// Call the method when the applet is initialized.
@@ -458,6 +458,6 @@ namespace Welririx.MeterManagement.Water
 			}
 		}		
 		
-		#endregion Public method for Aplet call.
+		#endregion Public method for Applet call.
 	}
 }

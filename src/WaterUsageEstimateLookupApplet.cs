@@ -67,7 +67,7 @@ namespace Welririx.MeterManagement.Water
 
 		#endregion Base member overriding
 
-		#region Public method for Aplet call
+		#region Public method for Applet call
 		/// <summary>
 		/// The false argument together with this page's URL sets up the search view in the base
 		/// class.
@@ -206,6 +206,6 @@ namespace Welririx.MeterManagement.Water
 			return res;
 		}
 
-		#endregion  Public method for Aplet call
+		#endregion  Public method for Applet call
 	}
 }
